@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PopupSFX : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+
+	void OnEnable()
+	{
+	}
+
+	void OnDisable()
+	{
+	}
+}
