@@ -2,10 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using SIS;
 using System;
-using GameAnalyticsSDK;
-using HeavyDutyInspector;
 
 public class Home : MonoBehaviour
 {

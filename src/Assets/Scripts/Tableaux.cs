@@ -1,5 +1,29 @@
 using System;
 
+// Sens d'un monstre ou d'un teleporteur (ordre de Level.sensDx/sensDy)
+public enum Sens {
+	Left,
+	Top,
+	Right,
+	Bottom
+}
+
+// Fond d'une case : vide, sol ou mur
+public enum BG {
+	vide,
+	sol,
+	mur
+}
+
+// Avant-plan d'une case : 0 est vide (None dans LevelGenerator, vide dans Level2D)
+public enum FG {
+	None = 0,
+	vide = 0,
+	target = 1,
+	TP = 2,
+	TPForceDir = 3
+}
+
 [Serializable]
 public class Brique {
 	public FG fg;

@@ -12,77 +12,77 @@ public class Prefs:Cloud.DataBehaviour
 
     [HeaderAttribute("Preferences")]
 
-    public PlayerPreferenceFloat pref_volumeSFX;
+    public PlayerPreferenceFloat pref_volumeSFX = new PlayerPreferenceFloat("pref_volumeSFX", 1f);
 
-    public PlayerPreferenceFloat pref_volumeMusic;
+    public PlayerPreferenceFloat pref_volumeMusic = new PlayerPreferenceFloat("pref_volumeMusic", 1f);
 
-    public PlayerPreferenceBool pref_useAnimations;
+    public PlayerPreferenceBool pref_useAnimations = new PlayerPreferenceBool("pref_useAnimations", true);
 
-	public PlayerPreference pref_nbPlayed;
+	public PlayerPreference pref_nbPlayed = new PlayerPreference("pref_nbPlayed", 0);
 
-    public PlayerPreference pref_nbLaunched;
+    public PlayerPreference pref_nbLaunched = new PlayerPreference("pref_nbLaunched", 0);
 
-	public PlayerPreferenceArrayInt pref_numCompagnon;
+	public PlayerPreferenceArrayInt pref_numCompagnon = new PlayerPreferenceArrayInt("pref_numCompagnon", 0);
 
-	public PlayerPreferenceArrayBool pref_compagnonUnlocked;
+	public PlayerPreferenceArrayBool pref_compagnonUnlocked = new PlayerPreferenceArrayBool("pref_compagnonUnlocked", false);
 
-    public PlayerPreferenceArrayBool pref_levelWithHintUsed;
+    public PlayerPreferenceArrayBool pref_levelWithHintUsed = new PlayerPreferenceArrayBool("pref_levelWithHintUsed", false);
 
-	public PlayerPreferenceArrayInt pref_percentDivinitePetrif;
+	public PlayerPreferenceArrayInt pref_percentDivinitePetrif = new PlayerPreferenceArrayInt("pref_percentDivinitePetrif", 100);
 
-	public PlayerPreferenceArrayString pref_levelsData;
+	public PlayerPreferenceArrayString pref_levelsData = new PlayerPreferenceArrayString("pref_levelsData", "FFFF");
 
-	public PlayerPreferenceArrayString pref_tutosData;
+	public PlayerPreferenceArrayString pref_tutosData = new PlayerPreferenceArrayString("pref_tutosData", "FF");
 
-	public PlayerPreferenceDateTime pref_firstPlay;
+	public PlayerPreferenceDateTime pref_firstPlay = new PlayerPreferenceDateTime("pref_firstPlay", DateTime.MinValue);
 
-    public PlayerPreferenceDateTime pref_lastPlay;
+    public PlayerPreferenceDateTime pref_lastPlay = new PlayerPreferenceDateTime("pref_lastPlay", DateTime.MinValue);
 
-    public PlayerPreference pref_dailyRewardDay;
+    public PlayerPreference pref_dailyRewardDay = new PlayerPreference("pref_dailyRewardDay", 0);
 
-    public PlayerPreferenceBool pref_dailyRewardAlreadyShowed;
+    public PlayerPreferenceBool pref_dailyRewardAlreadyShowed = new PlayerPreferenceBool("pref_dailyRewardAlreadyShowed", false);
 
-    public PlayerPreferenceBool pref_firstSacredAltar;
+    public PlayerPreferenceBool pref_firstSacredAltar = new PlayerPreferenceBool("pref_firstSacredAltar", true);
 
-    public PlayerPreferenceBool pref_firstPetsRoom;
+    public PlayerPreferenceBool pref_firstPetsRoom = new PlayerPreferenceBool("pref_firstPetsRoom", true);
 
-    public PlayerPreferenceDateTime pref_lastHintUsed;
+    public PlayerPreferenceDateTime pref_lastHintUsed = new PlayerPreferenceDateTime("pref_lastHintUsed", DateTime.MinValue);
 
-    public PlayerPreference pref_NbHints;
+    public PlayerPreference pref_NbHints = new PlayerPreference("pref_NbHints", 0);
 
-    public PlayerPreference pref_NbHintsRecover;
+    public PlayerPreference pref_NbHintsRecover = new PlayerPreference("pref_NbHintsRecover", 0);
 
-    public PlayerPreference pref_lastPetID;
+    public PlayerPreference pref_lastPetID = new PlayerPreference("pref_lastPetID", -1);
 
-    public PlayerPreference pref_nbVictory;
+    public PlayerPreference pref_nbVictory = new PlayerPreference("pref_nbVictory", 0);
 
-    public PlayerPreferenceBool pref_firstAnimPlayed;
+    public PlayerPreferenceBool pref_firstAnimPlayed = new PlayerPreferenceBool("pref_firstAnimPlayed", false);
 
-    public PlayerPreference pref_petsVersion;
+    public PlayerPreference pref_petsVersion = new PlayerPreference("pref_petsVersion", 0);
 
-    public PlayerPreference pref_divinitiesVersion;
+    public PlayerPreference pref_divinitiesVersion = new PlayerPreference("pref_divinitiesVersion", 0);
 
     [HeaderAttribute("Achievements")]
-    public PlayerPreference pref_levelsInARow;
-    public PlayerPreference pref_undecided;
-    public PlayerPreference pref_useTeleport;
-    public PlayerPreference pref_unlockDivinity;
-    public PlayerPreference pref_petCollected;
-    public PlayerPreference pref_allPetsUnlocked;
-    public PlayerPreference pref_divinityUnlockedWithPet;
-    public PlayerPreference pref_noUndo;
-    public PlayerPreference pref_threeStars;
-    public PlayerPreference pref_fast;
-    public PlayerPreference pref_threeStarsInARow;
-    public PlayerPreference pref_chapterComplete;
-    public PlayerPreference pref_divinitiesInOneMove;
-    public PlayerPreference pref_fiveRetries;
-    public PlayerPreference pref_lastLevelWithAlDivinities;
-    public PlayerPreference pref_thinker;
+    public PlayerPreference pref_levelsInARow = new PlayerPreference("pref_levelsInARow", 0);
+    public PlayerPreference pref_undecided = new PlayerPreference("pref_undecided", 0);
+    public PlayerPreference pref_useTeleport = new PlayerPreference("pref_useTeleport", 0);
+    public PlayerPreference pref_unlockDivinity = new PlayerPreference("pref_unlockDivinity", 0);
+    public PlayerPreference pref_petCollected = new PlayerPreference("pref_petCollected", 0);
+    public PlayerPreference pref_allPetsUnlocked = new PlayerPreference("pref_allPetsUnlocked", 0);
+    public PlayerPreference pref_divinityUnlockedWithPet = new PlayerPreference("pref_divinityUnlockedWithPet", 0);
+    public PlayerPreference pref_noUndo = new PlayerPreference("pref_noUndo", 0);
+    public PlayerPreference pref_threeStars = new PlayerPreference("pref_threeStars", 0);
+    public PlayerPreference pref_fast = new PlayerPreference("pref_fast", 0);
+    public PlayerPreference pref_threeStarsInARow = new PlayerPreference("pref_threeStarsInARow", 0);
+    public PlayerPreference pref_chapterComplete = new PlayerPreference("pref_chapterComplete", 0);
+    public PlayerPreference pref_divinitiesInOneMove = new PlayerPreference("pref_divinitiesInOneMove", 0);
+    public PlayerPreference pref_fiveRetries = new PlayerPreference("pref_fiveRetries", 0);
+    public PlayerPreference pref_lastLevelWithAlDivinities = new PlayerPreference("pref_lastLevelWithAlDivinities", 0);
+    public PlayerPreference pref_thinker = new PlayerPreference("pref_thinker", 0);
 
     [HeaderAttribute("Leaderboard")]
 
-    public PlayerPreference pref_totalStars;
+    public PlayerPreference pref_totalStars = new PlayerPreference("pref_totalStars", 0);
 
     bool alreadyCheckingStars = false;
 

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Ionic.Zip;
 using UnityEngine.UI;
 using System.IO.Compression;
-using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
 
 public class Level3D : Level {
