@@ -562,6 +562,7 @@ public static class GameScene
         sc.btn_left = Btn("Left", ls.transform, sc.click_Left);
         sc.btn_right = Btn("Right", ls.transform, sc.click_Right);
         sc.scrollContent = (RectTransform)Node("Scroll content", ls.transform).transform;
+        sc.scrollContent.sizeDelta = Vector2.zero; // stretched over the screen: offsets 0 at rest, a drag moves them
         sc.chapters = new RectTransform[4];
         for (int c = 0; c < 4; c++)
         {

@@ -68,11 +68,13 @@ public static class Program
         }
     }
 
-    // Nothing to click yet, a panel sliding, monsters moving, or the divinity banner up
+    // Nothing to click yet, a panel sliding, monsters moving, the divinity banner up, or a divinity being released at the altar
     static bool Busy()
     {
         Level3D l = GameScene.Level3D;
-        return GameScene.Clickable().Count == 0 || GameScene.UI.inAnim || l.isMoving || l.onTarget.activeInHierarchy;
+        CompagnonsManager cm = GameScene.Compagnons;
+        return GameScene.Clickable().Count == 0 || GameScene.UI.inAnim || l.isMoving || l.onTarget.activeInHierarchy
+            || (cm.lockAll.activeInHierarchy && !cm.btnAutelContinue.interactable);
     }
 
     // The folder holding Example.csproj, above the build output

@@ -7,10 +7,12 @@ using Xunit;
 
 public class SettingsServicesTest
 {
-    // A player back today (intro seen, played earlier today), with saved prefs "key", value, ...
+    // A player back today (intro and tutorials done, played earlier today), with saved prefs "key", value, ...
     static void Launch(params object[] prefs)
     {
         Host.Reset();
+        for (int i = 1; i <= 6; i++)
+            PlayerPrefs.SetString("pref_tutosData" + i, "TT");
         PlayerPrefs.SetInt("pref_firstAnimPlayed", 1);
         PlayerPrefs.SetInt("pref_nbLaunched", 1);
         PlayerPrefs.SetString("pref_lastPlay", DateTime.Now.Ticks.ToString());
@@ -74,17 +76,18 @@ public class SettingsServicesTest
         Drag(slider, 0.5f);
         Drag(slider, 0.2f, 0f);
         Assert.True(Logged("CommonAnalytics.TrackSettings" + track + "Off"));
-        Assert.False(StandIns.logged.Any(l => l.EndsWith(track + "On")));
+        Assert.DoesNotContain(StandIns.logged, l => l.EndsWith(track + "On"));
         Drag(slider, 0.3f);
         Assert.True(Logged("CommonAnalytics.TrackSettings" + track + "On"));
-        Assert.Single(StandIns.logged, l => l.StartsWith("CommonAnalytics.TrackSettings"));
+        Assert.Equal(2, StandIns.logged.Count(l => l.StartsWith("CommonAnalytics.TrackSettings")));
     }
 
     [Fact]
     public void PauseSliderSetsBothVolumes()
     {
         Launch();
-        Play.Click("Play", 3f);
+        Play.Click("Play");
+        Play.Click("Level 1", 3f);
         Play.Click("Pause");
         Assert.Equal(1f, Slider("Volume").value);
         Drag("Volume", 0.5f, 0f);
@@ -104,13 +107,13 @@ public class SettingsServicesTest
         Play.Click("Quit");
         AdvancedButton yes = GameScene.Button("QuitYes").GetComponent<AdvancedButton>();
         Assert.Equal(wins < 2 ? 0.3f : 0.2f, yes.maxTime, 3);
-        Play.Click("QuitNo");
+        Play.Click("QuitNo", 2f);
         Play.Click("Settings");
         Drag("Effects", 0.5f, sfx);
-        Play.Click("Home");
+        Play.Click("Home", 2f);
         Play.Click("Quit");
         Assert.Equal(wait, yes.maxTime, 3);
-        Play.Click("QuitNo");
+        Play.Click("QuitNo", 2f);
         Play.Click("GameServices");
         Assert.Equal(0.3f, GameScene.Button("Connect").GetComponent<AdvancedButton>().maxTime, 3);
     }
@@ -133,7 +136,8 @@ public class SettingsServicesTest
     public void AnimationsChooseViewAndMoves(int anim)
     {
         Launch("pref_useAnimations", anim);
-        Play.Click("Play", 3f);
+        Play.Click("Play");
+        Play.Click("Level 1", 3f);
         Level3D l = GameScene.Level3D;
         Assert.Equal(anim == 0, l.isTopView);
         Assert.Equal(anim == 0 ? l.topView : l.isoView, l.targetCam.localEulerAngles);

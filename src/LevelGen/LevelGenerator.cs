@@ -219,6 +219,7 @@ public class LevelGenerator : MonoBehaviour
 				}
 			}
 		}while(invalid);
+		modele.solution = solution;
 		foreach(var lms in level.monsters)
 		foreach(var m in lms){
 

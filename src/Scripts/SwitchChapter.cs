@@ -63,7 +63,7 @@ public class SwitchChapter : MonoBehaviour
         }
 
         btn_left.interactable = (currentChapter > 1);
-        btn_right.interactable = ((currentChapter + 1) < Prefs.nbChapters);
+        btn_right.interactable = (currentChapter < Prefs.nbChapters);
 
         if (isFirstShow)
             goToChapter(lastLevelNotPlayed); // on envoi le premier level pas encore complété.

@@ -63,10 +63,11 @@ namespace UnityEngine
             {
                 more = routine.MoveNext();
             }
-            catch
+            catch (System.Exception e)
             {
-                done = true;
-                throw;
+                done = true; // as in Unity: the error is logged and the coroutine ends
+                Debug.LogError(e.ToString());
+                return;
             }
             if (!more)
             {

@@ -94,6 +94,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
+            Object.DestroyPending(); // destroyed between frames (by the host's caller): gone before this frame, as in Unity
             Component[] comps = Component.all.ToArray();
             foreach (Component c in comps)
                 if (c.on && !c.started && !c.destroyed)

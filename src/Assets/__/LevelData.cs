@@ -608,13 +608,13 @@ public class LevelData : ScriptableObject {
 		switch( sel )
 		{
 		case 0:
-			endOfLine = XMax - X;
+			endOfLine = XMax - 1 - X;
 			break;		
 		case 1:
 			endOfLine = X-1;
 			break;	
 		case 2:
-			endOfLine = YMax - Y;
+			endOfLine = YMax - 1 - Y;
 			break;	
 		case 3:
 			endOfLine = Y-1;

@@ -202,14 +202,14 @@ public class Prefs:Cloud.DataBehaviour
         alreadyCheckingStars = true;
         yield return new WaitForEndOfFrame();
 
+        alreadyCheckingStars = false;
+
         if(numChange > 0)
         {
             checkAllLevelsWith3Stars(0,String.Empty);
 
             numChange = 0;
         }
-
-        alreadyCheckingStars = false;
     }
 
     void Update()
