@@ -380,21 +380,17 @@ public static class GameScene
         VolumeSlider("Music", settings.transform, "pref_volumeMusic");
         VolumeSlider("Effects", settings.transform, "pref_volumeSFX");
         AdvancedButton animations = Btn("Animations", settings.transform, null);
-        Text animationsState = Label("State", animations.transform, Prefs.pref_useAnimations.val ? "ON" : "OFF");
-        animations.onClick.AddListener(() =>
-        {
-            Prefs.pref_useAnimations.val = !Prefs.pref_useAnimations.val;
-            animationsState.text = Prefs.pref_useAnimations.val ? "ON" : "OFF";
-            h.clickSwitchAnimation();
-        });
+        Switch(animations, "State", Prefs, "pref_useAnimations", "ON", "OFF");
+        animations.onClick.AddListener(h.clickSwitchAnimation);
         Btn("ReplayIntro", settings.transform, h.ReplayIntro);
         Btn("Home", settings.transform, h.goHome, true);
 
         GameObject quit = h.quit = Screen("Quit screen", canvas);
         AdvancedButton quitYes = Btn("QuitYes", quit.transform, h.Click_QuitYes);
         Extern(quitYes, ext => h.checkQuitYesBtn(ext));
-        Btn("QuitNo", quit.transform, h.goHome, true);
+        AdvancedButton quitNo = Btn("QuitNo", quit.transform, h.goHome, true);
         h.confirmQuit = Screen("Quit confirmation", quit.transform);
+        quitNo.onClick.AddListener(() => h.confirmQuit.SetActive(false));
         h.LBL_confirmQuit = Label("Text", h.confirmQuit.transform);
 
         GameObject gs = h.gameServices = Screen("Game services popup", canvas);
@@ -418,13 +414,7 @@ public static class GameScene
             h.checkNeverAsk4Rate();
             h.checkStackPopup(ask4rate);
         }, true);
-        AdvancedButton never = Btn("NeverAgain", ask4rate.transform, null);
-        Text neverCheck = Label("Check", never.transform);
-        never.onClick.AddListener(() =>
-        {
-            PluginUtils.ask4Rate_never.val = !PluginUtils.ask4Rate_never.val;
-            neverCheck.text = PluginUtils.ask4Rate_never.val ? "X" : "";
-        });
+        Switch(Btn("NeverAgain", ask4rate.transform, null), "Check", PluginUtils, "ask4Rate_never", "X", "");
 
         GameObject daily = h.dailyReward = Screen("Daily reward popup", canvas);
         cm.compagnonObtainedImage = Img("Picture", daily.transform);
@@ -789,6 +779,18 @@ public static class GameScene
         ext.prefVolumeSFX = PrefField("pref_volumeSFX");
         ext.checkExternButton = new UnityEvent();
         ext.checkExternButton.AddListener(() => check(ext));
+    }
+
+    // A switch button: its label shows a PlayerPreferenceBool of a script, its click flips it
+    static void Switch(AdvancedButton b, string label, MonoBehaviour script, string field, string on, string off)
+    {
+        SwitchPlayerPrefs s = b.gameObject.AddComponent<SwitchPlayerPrefs>();
+        s.label = Label(label, b.transform);
+        s.script = script;
+        s.field = field;
+        s.textOn = on;
+        s.textOff = off;
+        b.onClick.AddListener(s.switchChanged);
     }
 
     static ScriptFieldPlayerPreferenceFloat PrefField(string field)

@@ -74,7 +74,7 @@ public static class Program
         Level3D l = GameScene.Level3D;
         CompagnonsManager cm = GameScene.Compagnons;
         return GameScene.Clickable().Count == 0 || GameScene.UI.inAnim || l.isMoving || l.onTarget.activeInHierarchy
-            || (cm.lockAll.activeInHierarchy && !cm.btnAutelContinue.interactable);
+            || (cm.lockAll.activeInHierarchy && !(cm.btnAutelContinue.IsActive() && cm.btnAutelContinue.interactable));
     }
 
     // The folder holding Example.csproj, above the build output

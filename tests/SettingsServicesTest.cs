@@ -161,6 +161,12 @@ public class SettingsServicesTest
         Assert.True(Shown(H.confirmQuit));
         Assert.Equal("Win 2 more level(s) today, or a divinity will turn back to stone! Really quit Stone Monsters?", H.LBL_confirmQuit.text);
         Assert.False(Host.QuitRequested);
+        // No hides the confirmation: a new Quit asks again
+        Play.Click("QuitNo", 2f);
+        Play.Click("Quit");
+        Assert.False(H.confirmQuit.activeSelf);
+        Play.Click("QuitYes");
+        Assert.False(Host.QuitRequested);
         Play.Click("QuitYes");
         Assert.True(Host.QuitRequested);
         Assert.True(Logged("CommonAnalytics.TrackQuitYes"));
