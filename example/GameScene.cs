@@ -16,7 +16,6 @@ public static class GameScene
     public static PluginScript Plugin;
     public static PluginUtils PluginUtils;
     public static UI UI;
-    public static Camera Camera;
     public static CamAnim CamAnim;
     public static Level3D Level3D;
     public static Undo Undo;
@@ -162,7 +161,7 @@ public static class GameScene
         camGo.tag = "MainCamera";
         camGo.transform.SetParent(targetCam, false);
         camGo.transform.localPosition = new Vector3(0, 11, -75);
-        Camera = camGo.AddComponent<Camera>();
+        camGo.AddComponent<Camera>();
         CamAnim = camGo.AddComponent<CamAnim>();
         CamAnim.cam = camGo.transform;
 
@@ -281,7 +280,6 @@ public static class GameScene
         Tutorial.tutoTitle = Label("Title", tuto.transform);
         Tutorial.tutoContent = Label("Text", tuto.transform);
         Btn("CloseTuto", tuto.transform, Tutorial.hideTuto, true);
-        Tutorial.tutoHand = Img("Hand", Tutorial.transform).rectTransform;
         GameObject hand = new GameObject("Tutorial hand");
         hand.SetActive(false);
         GameObject handSprite = new GameObject("Sprite");
@@ -313,16 +311,12 @@ public static class GameScene
         h.ui = UI;
         h.pluginUtils = PluginUtils;
         h.camAnim = CamAnim;
-        h.packTuto = Packs[0];
-        h.levelTuto = Packs[0].lvls[0];
         h.stackLaunchPopup = new List<GameObject>();
         h.skybox_jour = Mat("skybox day");
         h.skybox_nuit = Mat("skybox night");
         h.skyboxSpeed = 100f;
-        h.directionalLight = new GameObject("Directional Light").transform;
         h.icn_GS_c = Blank("game services connected");
         h.icn_GS_dc = Blank("game services disconnected");
-        h.icn_GC = Blank("game center");
 
         // Home screen
         GameObject home = h.home = Screen("Home screen", canvas);
@@ -538,7 +532,7 @@ public static class GameScene
 
         // Level selector: four chapter pages of ten levels (page 0 the tutorial's)
         GameObject ls = h.levelSelector = l.levelSelector = Screen("Level selector screen", canvas);
-        SwitchChapter sc = SwitchChapter = h.sc = ls.AddComponent<SwitchChapter>();
+        SwitchChapter sc = SwitchChapter = ls.AddComponent<SwitchChapter>();
         sc.levelSelector = ls;
         sc.LScanvas = ls.AddComponent<CanvasGroup>();
         sc.home = home;
@@ -833,7 +827,6 @@ public static class GameScene
             a.startPos = i % 2 == 0 ? 1080f : -1080f;
             a.delayIn = 0.1f * i;
             a.delayOut = 0.3f;
-            a.time = 0.3f;
             if (i == 0)
                 a.toDisable = toDisable;
         }

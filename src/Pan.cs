@@ -32,10 +32,6 @@ public class Pan : MonoBehaviour
         {
             moving = false;
             done = false;
-            if (target == null)
-            {
-                return;
-            }
             if (!restKnown)
             {
                 restX = target.anchoredPosition.x;
@@ -49,11 +45,11 @@ public class Pan : MonoBehaviour
         internal void update(float t)
         {
             moving = false;
-            if (done || target == null || t < delayIn)
+            if (done || t < delayIn)
             {
                 return;
             }
-            float k = time > 0f ? Mathf.Clamp01((t - delayIn) / time) : 1f;
+            float k = Mathf.Clamp01((t - delayIn) / time);
             target.anchoredPosition = new Vector2(fromX + (restX - fromX) * k, target.anchoredPosition.y);
             done = k >= 1f;
             moving = !done;

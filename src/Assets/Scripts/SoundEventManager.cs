@@ -58,14 +58,10 @@ public class SoundEventManager : MonoBehaviour
 
 	public AudioClipConfig findcfg(RefAudioClip clip)
 	{
-		if (clip == null)
-		{
-			return null;
-		}
 		return configs.Find(c => c.name == clip.name);
 	}
 
-	void start(AudioClipConfig c, AudioSource s, float delay, bool loop)
+	void start(AudioClipConfig c, AudioSource s, bool loop)
 	{
 		if (s == c.source)
 		{
@@ -74,35 +70,20 @@ public class SoundEventManager : MonoBehaviour
 		s.Stop();
 		s.loop = loop;
 		setVolume(s);
-		if (delay > 0f)
-		{
-			s.PlayDelayed(delay);
-		}
-		else
-		{
-			s.Play();
-		}
+		s.Play();
 	}
 
 	// rejoue le son depuis le début
 	public void Play(RefAudioClip clip, float delay = 0f)
 	{
 		AudioClipConfig c = findcfg(clip);
-		if (c == null)
-		{
-			return;
-		}
-		start(c, c.source, delay, false);
+		start(c, c.source, false);
 	}
 
 	// joue le son par-dessus celui qui joue encore
 	public void PlayMulti(RefAudioClip clip, float delay = 0f)
 	{
 		AudioClipConfig c = findcfg(clip);
-		if (c == null)
-		{
-			return;
-		}
 		AudioSource s = c.source;
 		if (s.isPlaying)
 		{
@@ -113,24 +94,20 @@ public class SoundEventManager : MonoBehaviour
 				c.others.Add(s);
 			}
 		}
-		start(c, s, delay, false);
+		start(c, s, false);
 	}
 
 	public void PlayLoop(RefAudioClip clip)
 	{
 		AudioClipConfig c = findcfg(clip);
-		if (c == null)
-		{
-			return;
-		}
-		start(c, c.source, 0f, true);
+		start(c, c.source, true);
 	}
 
 	// la boucle s'arrête quand elle atteint fraction * durée du clip
 	public void StopLoop(RefAudioClip clip, float fraction)
 	{
 		AudioClipConfig c = findcfg(clip);
-		if (c == null || !c.source.isPlaying)
+		if (!c.source.isPlaying)
 		{
 			return;
 		}

@@ -30,14 +30,7 @@ public class TextManager
 
     public string this[string key]
     {
-        get
-        {
-            string text;
-            if (texts.TryGetValue(key, out text))
-                return text;
-            Debug.LogError("TextManager: no text for " + key);
-            return key;
-        }
+        get { return texts[key]; }
     }
 
     // La seule langue est l'anglais

@@ -6,7 +6,7 @@ public class Chapter : MonoBehaviour {
 	public LevelDataBase pack;
 
 	void OnEnable () {
-		if (numChapter > -1 && pack != null) {
+		if (numChapter > -1) {
 			updateLevelsStates (numChapter);
 		}
 	}
@@ -14,9 +14,6 @@ public class Chapter : MonoBehaviour {
 	public void updateLevelsStates (int chapter) {
 		foreach (Transform child in transform) {
 			LevelButton btn = child.GetComponent<LevelButton> ();
-			if (btn == null) {
-				continue;
-			}
 			int n = btn.levelNum;
 			bool unlocked, nextUnlocked;
 			bool star1 = false, star2 = false, star3 = false;
