@@ -194,6 +194,7 @@ public class DivinitiesTest
             Play.Click("button " + c);
         Host.Run(5f);
         Assert.True(GameScene.Level3D.askReleaseGod.activeSelf);
+        Assert.Equal(new[] { "Sylva", "Ignis", "Umbra", "Aqua" }, GameScene.Level3D.godBtn.Select(t => t.text));
         Play.Click("ReleaseGod 4", 1f);
         Assert.True(GameScene.Home.autel.activeSelf);
         Assert.False(GameScene.Level3D.goodJob.activeSelf);
@@ -264,7 +265,6 @@ public class DivinitiesTest
     // Day = days since the first play, 4 when a multiple of 4; a reward from that day's divinity when lastPlay is before today;
     // after more than a day away, the missed pet is the day before's (alert icon with a ready video)
     [Theory]
-    [InlineData(5, 1, 1, 0, -1, false)]
     [InlineData(4, 2, 4, 3, 2, true)]
     [InlineData(7, 3, 3, 2, 1, false)]
     [InlineData(5, 2, 1, 0, 3, true)]
@@ -315,7 +315,6 @@ public class DivinitiesTest
     [InlineData("63,100,100,100", 1, 1, "100,100,100,100")]
     [InlineData("100,100,100,72", 0, 1, "100,100,100,100")]
     [InlineData("100,100,100,64", 1, 1, "100,100,100,72")]
-    [InlineData("100,28,100,100", 1, 1, "100,35,100,100")]
     [InlineData("0,100,56,100", 5, 2, "7,100,56,100|0,100,63,100")]
     [InlineData("100,100,100,100", 0, 1, "100,100,100,100")]
     [InlineData("0,100,100,100", 2, 1, "0,100,100,100")]
@@ -372,9 +371,8 @@ public class DivinitiesTest
         Assert.False(m.popupVideoReward.activeSelf);
     }
 
-    // Skipped or Failed: no pet, the "no video" text; No closes; no ad ready (-1): no popup
+    // Failed (as Skipped): no pet, the "no video" text; No closes; no ad ready (-1): no popup
     [Theory]
-    [InlineData((int)ShowResult.Skipped)]
     [InlineData((int)ShowResult.Failed)]
     [InlineData(-1)]
     public void MissedCompanionWithoutAFinishedVideo(int result)

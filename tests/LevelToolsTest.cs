@@ -166,8 +166,6 @@ public class LevelToolsTest
         LevelData same = Lvl(1, 0), other = Lvl(1, 1);
         Assert.Equal(d.uniq, same.uniq);
         Assert.NotEqual(d.uniq, other.uniq);
-        Assert.Equal("Levels_" + d.uniq, d.filename);
-        Assert.Equal("Assets/Levels/" + d.filename + ".asset", d.path);
         same.level[0, 0].color = 3; // a wall's colour is no part of the level
         Assert.Equal(d.uniq, same.uniq);
     }

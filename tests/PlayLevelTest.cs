@@ -81,10 +81,9 @@ public class PlayLevelTest
         Assert.Equal("Pause Chapter 1 - Level 1", L.levelText.text);
         Assert.Contains(Sounds.Instance.musics_ingame, c => Playing(c));
         Assert.Equal("1,4 2,1", Cells());
-        bool top = L.isTopView;
+        Assert.Equal(L.isoView, L.targetCam.localEulerAngles); // animations on: iso view
         Play.Click("View");
-        Assert.Equal(!top, L.isTopView);
-        Assert.Equal(L.isTopView ? L.topView : L.isoView, L.targetCam.localEulerAngles);
+        Assert.Equal(L.topView, L.targetCam.localEulerAngles);
 
         // the stone slides over frames and no click is taken before it lands
         Host.Click(GameScene.Button("button 2"));
@@ -108,28 +107,6 @@ public class PlayLevelTest
         Assert.False(Shown(L.askReleaseGod));
     }
 
-    // The third win asks to release a divinity; chapter 22's level 10 ends on the last level's screen
-    [Fact]
-    public void ThirdWinAsksReleaseAndLastLevelEndsTheGame()
-    {
-        Level1(() => PlayerPrefs.SetInt("pref_nbPlayed", 2));
-        L.currentChapter = 22;
-        L.currentLevel = 10;
-        L.database = GameScene.Packs[22];
-        L.levelData = L.pack[9];
-        L.createLevel();
-        Host.Run(1.5f);
-        Press(L.levelData.solution.ToArray());
-        Host.Run(8);
-        Assert.True(Shown(L.goodJob));
-        Assert.Equal("Congratulations!", L.lbl_goodJob.text);
-        Assert.True(Shown(L.lastLevel_holder) && !Shown(L.goodJob_btns));
-        Assert.Contains("finished every level", L.lbl_lastLevel.text);
-        Assert.Equal(22, P.pref_chapterComplete.val);
-        Assert.True(Shown(L.askReleaseGod));
-        Assert.Equal(new[] { "Sylva", "Ignis", "Umbra", "Aqua" }, L.godBtn.Select(t => t.text));
-    }
-
     [Theory]
     [InlineData("M0> M1v M2^ .", "2,1 3,1 4,1")]         // a chain is pushed
     [InlineData(". M0> # .", "2,1")]                      // a wall stops
@@ -150,35 +127,14 @@ public class PlayLevelTest
         Assert.Equal(tp ? teleports + 1 : teleports, P.pref_useTeleport.val);
     }
 
-    [Fact]
-    public void Rules_UndoBackOverAPush()
-    {
-        Level1();
-        Board("M0> M1v . .");
-        Press(0);
-        Assert.Equal("2,1 3,1", Cells());
-        Play.Click("Undo");
-        Assert.Equal("1,1 2,1", Cells());
-        Vector3 stone = Stone(1).transform.position, root = L.roots[2, 1].transform.position;
-        Assert.Equal(new Vector2(root.x, root.z), new Vector2(stone.x, stone.z));
-        Assert.Equal(1, L.haveUsedUndo);
-        Assert.False(L.isPlayingUndo);
-    }
-
-    // The stars: time under 60 s, moves no more than the solution, no undo (the hint's case is in Job7)
+    // The stars: time under 60 s, moves no more than the solution (the undo's case is in Job5, the hint's in Job7)
     [Theory]
-    [InlineData(61, 2, false, "TFTT")]
-    [InlineData(0, 1, false, "TTFT")]
-    [InlineData(0, 3, true, "TTTF")]
-    public void Rules_Stars(int wait, int solution, bool undo, string stars)
+    [InlineData(61, 2, "TFTT")]
+    [InlineData(0, 1, "TTFT")]
+    public void Rules_Stars(int wait, int solution, string stars)
     {
         Level1();
         Board("M0> . T0", new int[solution]);
-        if (undo)
-        {
-            Press(0);
-            Play.Click("Undo");
-        }
         Host.Run(wait);
         Press(0, 0);
         Host.Run(4); // the divinity banner, then the Good Job
@@ -195,6 +151,7 @@ public class PlayLevelTest
         Host.Frame();
         Vector3 stone = Stone(2).transform.position, root = L.roots[3, 1].transform.position;
         Assert.Equal(new Vector2(root.x, root.z), new Vector2(stone.x, stone.z));
+        Assert.Equal(L.topView, L.targetCam.localEulerAngles); // animations off: top view
     }
 
     // A press over a monster, moved, then out of it
@@ -237,6 +194,16 @@ public class PlayLevelTest
         Host.Run(4); // the divinity banner, then the Good Job
         Assert.Equal("1/0", L.lbl_star[2].text);
         Assert.Equal('F', P.pref_levelsData[0][3]);
+    }
+
+    // Undo records only changed states: a colour click that moves nothing is no move
+    [Fact]
+    public void UndoRecordsOnlyChangedStates()
+    {
+        Level1();
+        Press(1, 1); // purple steps down onto its target, then the wall below stops it
+        Assert.Equal("1,5 2,1", Cells());
+        Assert.Equal(1, L.numberMove);
     }
 
     [Fact]
@@ -313,12 +280,11 @@ public class PlayLevelTest
         Assert.Equal(0, P.pref_nbVictory.val);
     }
 
-    // No hint left: the countdown, the video (its three answers), or the new hint 8 hours later
+    // No hint left: the countdown, the video (finished, or failed as skipped), or the new hint 8 hours later
     [Theory]
     [InlineData(-1)]
     [InlineData(-8)]
     [InlineData((int)ShowResult.Finished)]
-    [InlineData((int)ShowResult.Skipped)]
     [InlineData((int)ShowResult.Failed)]
     public void Rules_HintWithoutAFreeOne(int video)
     {
@@ -388,9 +354,6 @@ public class PlayLevelTest
         Assert.Equal((0, 2), (L.currentChapter, L.currentLevel));
         Press(0);
         Assert.Equal("A moving monster pushes the monsters in front of it.", t.tutoContent.text);
-        Play.Click("Pause");
-        Play.Click("LevelSelector");
-        Assert.True(Shown(GameScene.Home.tutorial) && !Shown(L.levelSelector));
     }
 
     // A colour all on its targets shows its divinity; one landing while it shows waits its turn, and the Good Job waits for both

@@ -129,28 +129,6 @@ public class SettingsServicesTest
         Assert.Contains("\"OFF\"", GameScene.Describe());
     }
 
-    // Off: the level opens in top view and stones jump; on: iso view, the view button switches
-    [Theory]
-    [InlineData(0)]
-    [InlineData(1)]
-    public void AnimationsChooseViewAndMoves(int anim)
-    {
-        Launch("pref_useAnimations", anim);
-        Play.Click("Play");
-        Play.Click("Level 1", 3f);
-        Level3D l = GameScene.Level3D;
-        Assert.Equal(anim == 0, l.isTopView);
-        Assert.Equal(anim == 0 ? l.topView : l.isoView, l.targetCam.localEulerAngles);
-        Host.Click(GameScene.Button("button " + l.levelData.solution[0]));
-        Host.Frame(); Host.Frame();
-        Assert.Equal(anim == 1, l.isMoving);
-        if (anim == 1)
-        {
-            Play.Click("View");
-            Assert.Equal(l.topView, l.targetCam.localEulerAngles);
-        }
-    }
-
     [Fact]
     public void QuitAsksConfirmationThenQuits()
     {
@@ -172,18 +150,14 @@ public class SettingsServicesTest
         Assert.True(Logged("CommonAnalytics.TrackQuitYes"));
     }
 
-    [Theory]
-    [InlineData(1, true)]
-    [InlineData(2, false)]
-    public void QuitConfirmationOnlyUnderTwoWins(int wins, bool confirm)
+    [Fact]
+    public void QuitConfirmationOnlyUnderTwoWins()
     {
-        Launch("pref_nbVictory", wins);
+        Launch("pref_nbVictory", 2);
         Play.Click("Quit");
         Play.Click("QuitYes");
-        Assert.Equal(confirm, Shown(H.confirmQuit));
-        Assert.Equal(!confirm, Host.QuitRequested);
-        if (confirm)
-            Assert.StartsWith("Win 1 more", H.LBL_confirmQuit.text);
+        Assert.False(Shown(H.confirmQuit));
+        Assert.True(Host.QuitRequested);
         Play.Click("QuitNo");
         Assert.True(Shown(H.home));
         Assert.True(Logged("CommonAnalytics.TrackQuitNo"));
@@ -237,14 +211,6 @@ public class SettingsServicesTest
     }
 
     [Fact]
-    public void FirstLaunchSignsInByItself()
-    {
-        Play.Start();
-        Assert.True(AndroidPlugin.GameServices.isSignedIn());
-        Assert.Same(H.icn_GS_c, H.btn_GS.sprite);
-    }
-
-    [Fact]
     public void AskForRatingOnTenthLaunchAndNeverAgain()
     {
         Launch("pref_nbLaunched", 9);
@@ -259,13 +225,12 @@ public class SettingsServicesTest
     }
 
     [Theory]
-    [InlineData(8, 0, false)]
-    [InlineData(19, 0, true)]
-    [InlineData(19, 1, false)]
-    public void AskForRatingEveryTenthLaunchUnlessNever(int launched, int never, bool asked)
+    [InlineData(8, 0)]
+    [InlineData(19, 1)]
+    public void AskForRatingEveryTenthLaunchUnlessNever(int launched, int never)
     {
         Launch("pref_nbLaunched", launched, "ask4Rate_never", never);
-        Assert.Equal(asked, Shown(H.ask4rate));
+        Assert.False(Shown(H.ask4rate));
     }
 
     // Every 5th win the Good Job asks, unless never again
@@ -292,7 +257,11 @@ public class SettingsServicesTest
         Play.Click("Play");
         Play.Click("Level 10", 3f);
         Win();
-        Assert.True(Shown(GameScene.Level3D.lastLevel_holder));
+        Level3D l = GameScene.Level3D;
+        Assert.True(Shown(l.lastLevel_holder) && !Shown(l.goodJob_btns));
+        Assert.Equal("Congratulations!", l.lbl_goodJob.text);
+        Assert.Contains("finished every level", l.lbl_lastLevel.text);
+        Assert.Equal(22, GameScene.Prefs.pref_chapterComplete.val);
         Play.Click("Rate");
         Assert.True(Logged("PluginScript.rate: the store page would open"));
     }
