@@ -38,7 +38,7 @@ public static class Levels
         return packs;
     }
 
-    static LevelData Level(List<string[]> rows, int index, string[] solution)
+    public static LevelData Level(List<string[]> rows, int index, string[] solution)
     {
         LevelData d = ScriptableObject.CreateInstance<LevelData>();
         d.index = index;

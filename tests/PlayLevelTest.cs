@@ -33,23 +33,7 @@ public class PlayLevelTest
         string[] wall = Enumerable.Repeat("#", rows[0].Length).ToArray();
         rows.Insert(0, wall);
         rows.Add(wall);
-        LevelData d = ScriptableObject.CreateInstance<LevelData>();
-        d.solution = solution.ToList();
-        d.modeles = new List<Tile3D>();
-        d.positions = new List<LevelData.Position2>();
-        d.level = new TableauBrique { sx = wall.Length, sy = rows.Count };
-        d.level.content = new Brique[d.level.sx * d.level.sy];
-        for (int y = 0; y < d.level.sy; y++)
-            for (int x = 0; x < d.level.sx; x++)
-            {
-                string t = rows[y][x];
-                Brique b = d.level[x, y] = new Brique { bg = t == "#" ? BG.mur : BG.sol, monster = t[0] == 'M' };
-                b.fg = (FG)Math.Max(0, "_TPF".IndexOf(t[0]));
-                if (t.Length > 1)
-                    b.color = t[1] - '0';
-                if (t.Length > 2)
-                    b.sens = (Sens)"<^>v".IndexOf(t[2]);
-            }
+        LevelData d = Levels.Level(rows, 0, solution.Select(i => i.ToString()).Prepend("solution").ToArray());
         L.currentChapter = 1;
         L.currentLevel = 1;
         L.levelData = d;
