@@ -125,7 +125,7 @@ public class SettingsServicesTest
         Play.Click("Settings");
         Play.Click("Animations");
         Assert.False(GameScene.Prefs.pref_useAnimations.val);
-        Assert.Contains("Settings/Animations/OFF", GameScene.Plugin.tracked);
+        Assert.True(Logged("PluginScript.track Settings/Animations/OFF"));
         Assert.Contains("\"OFF\"", GameScene.Describe());
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the native PluginScript (ad banners, tracking, store; the service is not rebuilt): keeps which banners show and the tracked events.
+// Stand-in for the native PluginScript (ad banners, tracking, store; the service is not rebuilt): keeps which banners show; tracked events go to StandIns' log.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,9 +10,8 @@ public class PluginScript : MonoBehaviour
     public bool pub = true;
     public List<AdsSprite> listAds = new List<AdsSprite>();
 
-    // Bannières affichées (id) et événements suivis, pour que les tests regardent
+    // Bannières affichées (id), pour que les tests regardent
     public List<int> shown = new List<int>();
-    public List<string> tracked = new List<string>();
 
     void Awake()
     {
@@ -35,7 +34,6 @@ public class PluginScript : MonoBehaviour
 
     public void track(string e)
     {
-        tracked.Add(e);
         StandIns.Log("PluginScript.track " + e);
     }
 

@@ -37,16 +37,10 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp01(value); }
         }
 
-        // Looping stopped while playing: the clip ends at the end of the current turn
         public bool loop
         {
             get { return m_Loop; }
-            set
-            {
-                if (m_Loop && !value && isPlaying && Time.time > start)
-                    start = Time.time - time;
-                m_Loop = value;
-            }
+            set { m_Loop = value; }
         }
 
         // True from Play (also during a delay) until the clip ends, always while looping, until Stop

@@ -24,24 +24,19 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
         Escape = 27,
-        Space = 32,
     }
 
     // Set by the Host for one frame
     public static class Input
     {
-        internal static bool down, up, held;
+        internal static bool down, up;
         internal static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 
         internal static void EndFrame()
@@ -54,7 +49,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             EndFrame();
-            held = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -220,10 +214,10 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        // Unity's built-in layers and the game's "3D" layer
+        // The game's "3D" layer
         static readonly Dictionary<string, int> layers = new Dictionary<string, int>
         {
-            { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 }, { "3D", 8 },
+            { "3D", 8 },
         };
 
         public static int NameToLayer(string layerName)
@@ -251,27 +245,17 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 

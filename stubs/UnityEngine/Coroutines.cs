@@ -72,9 +72,6 @@ namespace UnityEngine
             if (!more)
             {
                 done = true;
-                foreach (Coroutine co in running.ToArray())
-                    if (co.waitFor == this && !co.done)
-                        co.Step(); // its caller goes on at once
                 return;
             }
             waitFor = routine.Current;
@@ -84,13 +81,11 @@ namespace UnityEngine
                 readyTime = Time.time + w.seconds;
         }
 
-        // null, a number or anything else: one frame; WaitForSeconds: Time.time; a Coroutine: its end
+        // null, a number or anything else: one frame; WaitForSeconds: Time.time
         bool Ready()
         {
             if (waitFor is WaitForEndOfFrame)
                 return false;
-            if (waitFor is Coroutine)
-                return ((Coroutine)waitFor).done;
             if (Time.frameCount < readyFrame)
                 return false;
             return !(waitFor is WaitForSeconds) || Time.time >= readyTime - 1e-4f;

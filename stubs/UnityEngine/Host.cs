@@ -146,12 +146,11 @@ namespace UnityEngine
             return true;
         }
 
-        // For the next frame: GetMouseButtonDown(0); GetMouseButton(0) until MouseUp
+        // For the next frame: GetMouseButtonDown(0)
         public static void MouseDown(Vector3 pos)
         {
             Input.mousePosition = pos;
             Input.down = true;
-            Input.held = true;
         }
 
         // For the next frame: GetMouseButtonUp(0)
@@ -159,7 +158,6 @@ namespace UnityEngine
         {
             Input.mousePosition = pos;
             Input.up = true;
-            Input.held = false;
         }
 
         public static void MouseMove(Vector3 pos)

@@ -77,13 +77,6 @@ namespace UnityEngine
         static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             var map = new Dictionary<Object, Object>();
-            if (original is ScriptableObject)
-            {
-                var so = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, so, map);
-                so.name = original.name + "(Clone)";
-                return so;
-            }
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             GameObject copy = CopyTree(src, null, map);
             foreach (KeyValuePair<Object, Object> pair in map)
