@@ -141,6 +141,8 @@ public class SettingsServicesTest
         Assert.False(Host.QuitRequested);
         // No hides the confirmation: a new Quit asks again
         Play.Click("QuitNo", 2f);
+        Assert.True(Shown(H.home));
+        Assert.True(Logged("CommonAnalytics.TrackQuitNo"));
         Play.Click("Quit");
         Assert.False(H.confirmQuit.activeSelf);
         Play.Click("QuitYes");
@@ -158,9 +160,6 @@ public class SettingsServicesTest
         Play.Click("QuitYes");
         Assert.False(Shown(H.confirmQuit));
         Assert.True(Host.QuitRequested);
-        Play.Click("QuitNo");
-        Assert.True(Shown(H.home));
-        Assert.True(Logged("CommonAnalytics.TrackQuitNo"));
     }
 
     // 10th launch: the popup is stacked, Quit waits; Escape (not while a Pan plays) closes it with the back sound
