@@ -18,12 +18,12 @@ public class ExternAdvancedButton : MonoBehaviour
     void Start()
     {
         btn = GetComponent<AdvancedButton>();
-        prefVolumeSFX.f.onchange += volChange;
         volChange(prefVolumeSFX.f.val);
     }
 
     void OnEnable()
     {
+        prefVolumeSFX.f.onchange += volChange;
         checkExternButton.Invoke();
     }
 

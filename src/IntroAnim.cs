@@ -68,6 +68,7 @@ public class IntroAnim : MonoBehaviour
             }
         }
 
+        divList.Clear();
         foreach (GameObject go in CompagnonsManager.Instance.home.divinities)
         {
             go.GetComponent<Image>().material = new Material(CompagnonsManager.Instance.grey);
@@ -114,6 +115,7 @@ public class IntroAnim : MonoBehaviour
             btnNext.interactable = false;
             foreach (Image im in divList)
             {
+                Destroy(im.material);
                 im.material = null;
             }
 

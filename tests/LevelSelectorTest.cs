@@ -162,11 +162,12 @@ public class LevelSelectorTest
     public void TutorialScreenFromTheSelectorOpensATutorial()
     {
         Launch(6, 1);
+        GameScene.Packs[0].lvls.RemoveAt(5); // a tutorial of five levels: its sixth button stays locked
         Play.Click("Play");
         Play.Click("Tutorial");
         Assert.True(GameScene.Home.tutorial.activeSelf);
         Assert.False(Sc.gameObject.activeSelf);
-        Assert.All(GameScene.TutorialChapter.GetComponentsInChildren<AdvancedButton>(), b => Assert.True(b.interactable));
+        Assert.Equal(new[] { true, true, true, true, true, false }, GameScene.TutorialChapter.GetComponentsInChildren<AdvancedButton>().Select(b => b.interactable));
         Play.Click("Tuto 5", 3f);
         Assert.Equal("Pause Tutorial 5", GameScene.Level3D.levelText.text);
         Assert.True(GameScene.Level3D.launchTuto);

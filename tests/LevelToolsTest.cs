@@ -103,6 +103,18 @@ public class LevelToolsTest
         Assert.Equal("", log.ToString());
     }
 
+    static LevelData Empty(int sx, int sy)
+    {
+        LevelData d = ScriptableObject.CreateInstance<LevelData>();
+        d.level = new TableauBrique { sx = sx, sy = sy, content = new Brique[sx * sy] };
+        for (int i = 0; i < sx * sy; i++) d.level.content[i] = new Brique();
+        return d;
+    }
+
+    // The floor's cells as x,y
+    static (int x, int y)[] Floor(LevelData d) =>
+        Enumerable.Range(0, d.level.sx * d.level.sy).Where(i => d.level.content[i].bg == BG.sol).Select(i => (i % d.level.sx, i / d.level.sx)).ToArray();
+
     [Fact]
     public void GridAndMazeCarveInsideWallsFillEmptyWalls()
     {
@@ -110,15 +122,31 @@ public class LevelToolsTest
         for (int k = 0; k < 60; k++)
         {
             int sx = 6 + k % 5, sy = 5 + k % 4;
-            LevelData d = ScriptableObject.CreateInstance<LevelData>();
-            d.level = new TableauBrique { sx = sx, sy = sy, content = new Brique[sx * sy] };
-            for (int i = 0; i < sx * sy; i++) d.level.content[i] = new Brique();
+            LevelData d = Empty(sx, sy);
             if (k % 2 == 0) d.newGrid(50f); else d.newMaze(50f, k % 3 * 4f);
             foreach (int i in Enumerable.Range(0, sx * sy).Where(i => i % sx % (sx - 1) == 0 || i / sx % (sy - 1) == 0))
                 Assert.Equal(BG.mur, d.level.content[i].bg); // the border
             Assert.Contains(d.level.content, c => c.bg == BG.sol);
             Assert.DoesNotContain(d.level.content, c => c.bg == BG.vide);
         }
+        // two cells of floor (7x4 at 24%): the way down or up, listed last, is taken too;
+        // a maze of long corridors (5x5 at 60%) goes on from its last corridor, not only across its start
+        bool[] vertical = new bool[2];
+        bool offCross = false;
+        for (int k = 0; k < 30; k++)
+        {
+            LevelData g = Empty(7, 4), m = Empty(7, 4), x = Empty(5, 5);
+            g.newGrid(24f);
+            m.newMaze(24f, 0f);
+            x.newMaze(60f, 100f);
+            vertical[0] |= Floor(g).Select(c => c.y).Distinct().Count() > 1;
+            vertical[1] |= Floor(m).Select(c => c.y).Distinct().Count() > 1;
+            var f = Floor(x);
+            offCross |= !f.Any(a => f.Any(b => f.All(c => c.x == a.x || c.y == b.y))); // no column and row hold it all
+        }
+        Assert.Equal(new[] { true, true }, vertical);
+        Assert.True(offCross);
+
         LevelData e = Lvl(0, 0);
         e.level[0, 0].bg = BG.vide;
         e.FillEmpty();
@@ -309,5 +337,11 @@ public class LevelToolsTest
         Assert.Equal(0.3f, grouped.material.GetFloat("_Alpha"));
         Assert.Equal(new Vector4(0f, -1f, -0.2f, -0.7f), autel.material.GetVector("_HSVAAdjust"));
         Assert.Equal(0f, other.material.GetFloat("_Alpha"));
+        // faded in to exactly 1
+        plain.color = grouped.color = autel.color = Color.white;
+        grouped.GetComponentInParent<CanvasGroup>().alpha = 1f;
+        Host.Frame();
+        Assert.Equal(new[] { 1f, 1f }, new[] { plain, grouped }.Select(i => i.material.GetFloat("_Alpha")));
+        Assert.Equal(new Vector4(0f, -1f, -0.2f, 0f), autel.material.GetVector("_HSVAAdjust"));
     }
 }

@@ -97,6 +97,7 @@ public class PlayLevelTest
     [InlineData("M0> M1v # .", "1,1 2,1")]                // a blocked chain stops
     [InlineData(". . . ./M0> P0v . P0^", "4,1")]          // out of the other teleporter, its way
     [InlineData(". . . ./M0> F0v P0< F0^", "4,1")]        // TPForceDir pairs with its own kind
+    [InlineData(". . . #/M0> F0v . F0^", "1,2")]          // a wall at its way out stops
     [InlineData(". . . . ./M0> M1v P0v . P0^", "2,2 5,1")] // a pushed monster goes through
     public void Rules_Moves(string grid, string cells)
     {
@@ -108,6 +109,7 @@ public class PlayLevelTest
         Assert.Equal(tp, Playing(Sounds.Instance.teleport));
         Host.Run(1);
         Assert.Equal(cells, Cells());
+        Assert.Equal(Sens.Right, L.monsters[0][0].sens); // moved or not, it faces its way
         Assert.Equal(tp ? teleports + 1 : teleports, P.pref_useTeleport.val);
     }
 

@@ -113,6 +113,8 @@ public class SettingsServicesTest
         Play.Click("Home", 2f);
         Play.Click("Quit");
         Assert.Equal(wait, yes.maxTime, 3);
+        GameScene.Prefs.pref_volumeSFX.val = 0f; // a change while it shows again reaches it
+        Assert.Equal(0.3f, yes.maxTime, 3);
         Play.Click("QuitNo", 2f);
         Play.Click("GameServices");
         Assert.Equal(0.3f, GameScene.Button("Connect").GetComponent<AdvancedButton>().maxTime, 3);

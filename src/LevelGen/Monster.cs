@@ -87,11 +87,12 @@ public class Monster
 		}
 
 		var m = lvl.monster(px,py);
-		if(lvl.wall(px,py))return false;
+		if(lvl.wall(px,py)){sens=save_sens;return false;}
 		
 		if(m!=null)//solid
 		{
 			if(!m.move(dx,dy,moveKey, ref nbr_collisions , ref nbr_tp_used)){
+				sens=save_sens;
 				return false;
 			}
 			

@@ -316,6 +316,7 @@ public class SwitchChapter : MonoBehaviour
 
             yield return 0;
         }
+        chap.localPosition = to;
 
         for (int i = 1; i < 4; i++) // on prend le bon chapter pour next
         {

@@ -47,7 +47,7 @@ public class MonsterClick : MonoBehaviour {
 	{
 			if(isClicked)
 			{
-				if(!lvl.isPlayingSolution || (lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf))
+				if(lvl == null || !lvl.isPlayingSolution || (lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf))
 				{
 					endPos = Input.mousePosition;
 					float x = Vector2.Distance(new Vector2(startPos.x, 0), new Vector2(endPos.x, 0));
@@ -59,7 +59,7 @@ public class MonsterClick : MonoBehaviour {
 						if(res.x > 0 && m.sens == Sens.Right)
 						{
 							m.lvl.colorClicked(m.color);
-							if(lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
+							if(lvl != null && lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
 	                        {
 	                            lvl.currentMoveInSolution+=1;
 	                            lvl.BtnHint();
@@ -68,7 +68,7 @@ public class MonsterClick : MonoBehaviour {
 						else if(res.x < 0 && m.sens == Sens.Left)
 						{
 							m.lvl.colorClicked(m.color);
-							if(lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
+							if(lvl != null && lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
 	                        {
 	                            lvl.currentMoveInSolution+=1;
 	                            lvl.BtnHint();
@@ -80,7 +80,7 @@ public class MonsterClick : MonoBehaviour {
 						if(res.y > 0 && m.sens == Sens.Top)
 						{
 							m.lvl.colorClicked(m.color);
-							if(lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
+							if(lvl != null && lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
 	                        {
 	                            lvl.currentMoveInSolution+=1;
 	                            lvl.BtnHint();
@@ -89,7 +89,7 @@ public class MonsterClick : MonoBehaviour {
 						else if(res.y < 0 && m.sens == Sens.Bottom)
 						{
 							m.lvl.colorClicked(m.color);
-							if(lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
+							if(lvl != null && lvl.isPlayingSolution && lvl.highlights[m.color].activeSelf)
 	                        {
 	                            lvl.currentMoveInSolution+=1;
 	                            lvl.BtnHint();

@@ -58,5 +58,6 @@ public class PanAdsSprite : MonoBehaviour {
 	        }
 	        PluginScript.Instance.hidePub(ID);
 		}
+		cour = null;
 	}
 }

@@ -26,6 +26,7 @@ public class SliderPlayerPrefs:MonoBehaviour
 
         slider.value = newValue;
         lastValue = newValue;
+        isEnabled = false;
     }
 
     public void sliderChanged(float f)

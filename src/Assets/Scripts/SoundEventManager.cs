@@ -61,7 +61,7 @@ public class SoundEventManager : MonoBehaviour
 		return configs.Find(c => c.name == clip.name);
 	}
 
-	void start(AudioClipConfig c, AudioSource s, bool loop)
+	void start(AudioClipConfig c, AudioSource s, bool loop, float delay = 0f)
 	{
 		if (s == c.source)
 		{
@@ -70,14 +70,14 @@ public class SoundEventManager : MonoBehaviour
 		s.Stop();
 		s.loop = loop;
 		setVolume(s);
-		s.Play();
+		s.PlayDelayed(delay);
 	}
 
 	// rejoue le son depuis le début
 	public void Play(RefAudioClip clip, float delay = 0f)
 	{
 		AudioClipConfig c = findcfg(clip);
-		start(c, c.source, false);
+		start(c, c.source, false, delay);
 	}
 
 	// joue le son par-dessus celui qui joue encore
@@ -94,7 +94,7 @@ public class SoundEventManager : MonoBehaviour
 				c.others.Add(s);
 			}
 		}
-		start(c, s, false);
+		start(c, s, false, delay);
 	}
 
 	public void PlayLoop(RefAudioClip clip)

@@ -122,7 +122,8 @@ public abstract class Tween : MonoBehaviour
     {
         if (effect == Effect.Loop)
         {
-            Play();
+            if (_isReverse) PlayReverse();
+            else Play();
         }
         else if (effect == Effect.Pong)
         {

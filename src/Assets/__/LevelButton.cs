@@ -62,7 +62,7 @@ public class LevelButton : MonoBehaviour {
 	public void updateState (LevelStates states, bool haveStar1 = false, bool haveStar2 = false, bool haveStar3 = false) {
 		levelState = states;
 		if (levelNum > transform.parent.GetComponent<Chapter> ().pack.lvls.Count) { // lock it !!!
-			states = LevelStates.locked;
+			levelState = LevelStates.locked;
 			haveStar3 = haveStar2 = haveStar1 = false;
 		} else
 			lvlData = transform.parent.GetComponent<Chapter> ().pack.lvls [levelNum - 1];

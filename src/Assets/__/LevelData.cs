@@ -490,9 +490,10 @@ public class LevelData : ScriptableObject {
 			level[X, Y].bg = BG.sol;
 			doneX.Add( X );
 			doneY.Add( Y );
-			while( sel > -1 && doneX.Count < numberOfGrounds )
+			while( doneX.Count < numberOfGrounds )
 			{
 				sel = selectNext( X, Y, XMax, YMax );	
+				if ( sel == -1 ) break;
 				
 				switch( sel )
 				{		
@@ -548,7 +549,7 @@ public class LevelData : ScriptableObject {
 				}
 			}
 			
-			sel2 = UnityEngine.Random.Range( 0, listX.Count - 1 );
+			sel2 = UnityEngine.Random.Range( 0, listX.Count );
 			X = listX[sel2];
 			Y = listY[sel2];
 			listX.Clear();
@@ -585,7 +586,7 @@ public class LevelData : ScriptableObject {
 			direction = selectDir( X, Y, XMax, YMax );
 			if ( direction > -1 )
 			{
-				makeMazeGround( X, Y, XMax, YMax, numberOfGrounds, direction, straightRate, doneX, doneY );	
+				makeMazeGround( ref X, ref Y, XMax, YMax, numberOfGrounds, direction, straightRate, doneX, doneY );	
 			}
 			else
 			{
@@ -596,7 +597,7 @@ public class LevelData : ScriptableObject {
 		} while( doneX.Count < numberOfGrounds );
 	}
 
-	private void makeMazeGround( int X, int Y, int XMax, int YMax, int numberOfGrounds, int sel, float straightRate, List<int> doneX, List<int> doneY  )
+	private void makeMazeGround( ref int X, ref int Y, int XMax, int YMax, int numberOfGrounds, int sel, float straightRate, List<int> doneX, List<int> doneY  )
 	{
 		List<int> listX = new List<int>();
 		List<int> listY = new List<int>();
@@ -663,7 +664,7 @@ public class LevelData : ScriptableObject {
 			listX.Add( X );
 			listY.Add( Y );
 		}	
-		lastPosition = UnityEngine.Random.Range( 0, listX.Count - 1 );
+		lastPosition = UnityEngine.Random.Range( 0, listX.Count );
 		X = listX[lastPosition];
 		Y = listY[lastPosition];
 	}
@@ -685,7 +686,7 @@ public class LevelData : ScriptableObject {
 				listMazeWalls.Add( i );	
 			}
 		}		
-		sel = UnityEngine.Random.Range( 0, listMazeWalls.Count - 1 );
+		sel = UnityEngine.Random.Range( 0, listMazeWalls.Count );
 		return listMazeWalls[sel];		
 	}
 	
@@ -713,7 +714,7 @@ public class LevelData : ScriptableObject {
 		if ( listVal.Count == 0 )
 			return -1;
 		
-		sel = UnityEngine.Random.Range( 0, listVal.Count - 1 );
+		sel = UnityEngine.Random.Range( 0, listVal.Count );
 		
 		return listVal[sel];
 	}
@@ -730,7 +731,7 @@ public class LevelData : ScriptableObject {
 		if ( listVal.Count == 0 )
 			return -1;
 		
-		sel = UnityEngine.Random.Range( 0, listVal.Count - 1 );
+		sel = UnityEngine.Random.Range( 0, listVal.Count );
 		
 		return listVal[sel];
 	}

@@ -120,6 +120,7 @@ public class Prefs:Cloud.DataBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
 
         if(pref_nbLaunched.val == 0)
