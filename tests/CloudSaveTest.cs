@@ -1,4 +1,4 @@
-// Job 21: cloud save of progress (Prefs' length, fill, sync and register_onchange)
+// Cloud save of progress (Prefs' length, fill, sync and register_onchange)
 using System;
 using System.Text;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 11 to 15 (sacred altar and release, PetrifState, companions chamber, daily reward, re-petrification, missed companion), from the example's scene
+// Sacred altar and release, PetrifState, companions chamber, daily reward, re-petrification, missed companion, from the example's scene
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 10 (level selector) and the tutorial screen of job 8, from the example's scene
+// The level selector and the tutorial screen, from the example's scene
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 22 to 24: 2D level view, level tools (generator, LevelData, PlaySolution), UI effects
+// 2D level view, level tools (generator, LevelData, PlaySolution), UI effects
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 3 to 9 (issue 4): playing a level from the example's scene, and the moving and scoring rules they rest on.
+// Playing a level from the example's scene, and the moving and scoring rules it rests on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,7 +58,7 @@ public class PlayLevelTest
     static Monster3D Stone(int c) => UnityEngine.Object.FindObjectsOfType<Monster3D>().First(m => m.monster.color == c);
 
     [Fact]
-    public void Job3_PlayALevelToGoodJobWithThreeStars()
+    public void PlayALevelToGoodJobWithThreeStars()
     {
         Level1();
         Assert.True(Shown(L.inGame) && L.canShowInGame);
@@ -113,7 +113,7 @@ public class PlayLevelTest
         Assert.Equal(tp ? teleports + 1 : teleports, P.pref_useTeleport.val);
     }
 
-    // The stars: time under 60 s, moves no more than the solution (the undo's case is in Job5, the hint's in Job7)
+    // The stars: time under 60 s, moves no more than the solution (the undo's case is in UndoStepsBackAndLosesTheUndoStar, the hint's in HintPlaysTheSolutionAndTakesTheStars)
     [Theory]
     [InlineData(61, 2, "TFTT")]
     [InlineData(0, 1, "TTFT")]
@@ -130,7 +130,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job3_WithoutAnimationsTheStoneJumps()
+    public void WithoutAnimationsTheStoneJumps()
     {
         Level1(() => PlayerPrefs.SetInt("pref_useAnimations", 0));
         Host.Click(GameScene.Button("button 2"));
@@ -153,7 +153,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job4_SwipeAMonsterTheWayItFaces()
+    public void SwipeAMonsterTheWayItFaces()
     {
         Level1();
         if (!L.isTopView)
@@ -168,7 +168,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job5_UndoStepsBackAndLosesTheUndoStar()
+    public void UndoStepsBackAndLosesTheUndoStar()
     {
         Level1();
         Assert.False(Host.Click(GameScene.Button("Undo")));
@@ -193,7 +193,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job6_PauseRetryNextHomeAndLevelSelector()
+    public void PauseRetryNextHomeAndLevelSelector()
     {
         Level1();
         Play.Click("Pause");
@@ -245,7 +245,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job7_HintPlaysTheSolutionAndTakesTheStars()
+    public void HintPlaysTheSolutionAndTakesTheStars()
     {
         Level1(() => PlayerPrefs.SetInt("pref_NbHints", 1));
         Press(2);
@@ -306,7 +306,7 @@ public class PlayLevelTest
     }
 
     [Fact]
-    public void Job8_TutorialLevelsOnAFirstLaunch()
+    public void TutorialLevelsOnAFirstLaunch()
     {
         Play.Start();
         foreach (string b in new[] { "IntroNext", "IntroNext", "IntroNext", "IntroNext", "Play" })
@@ -344,7 +344,7 @@ public class PlayLevelTest
 
     // A colour all on its targets shows its divinity; one landing while it shows waits its turn, and the Good Job waits for both
     [Fact]
-    public void Job9_DivinityBannersOneAfterTheOther()
+    public void DivinityBannersOneAfterTheOther()
     {
         Level1();
         Board("M0> T0/M1> T1");

@@ -1,4 +1,4 @@
-// Jobs 16 to 20: settings, quit, game services, rating, ad banners
+// Settings, quit, game services, rating, ad banners
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 1 and 2: the start to the home screen, the first-launch intro and its replay
+// The start to the home screen, the first-launch intro and its replay
 using System;
 using System.IO;
 using UnityEngine;
