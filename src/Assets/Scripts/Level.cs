@@ -76,7 +76,7 @@ public abstract class Level : MonoBehaviour
 
 	public virtual void Start ()
 	{
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < maxColor; i++) {
 			buttons.transform.GetChild (i).name = "button " + i;
 			buttons.transform.GetChild (i).GetComponent<Image> ().color = colors [i];
 			int ix = i;

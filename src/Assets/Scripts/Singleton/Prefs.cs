@@ -171,7 +171,7 @@ public class Prefs:Cloud.DataBehaviour
     void checkAllDivinitiesReleased(int index , int value)
     {
         int t = 0;
-        for(int i = 0;i < 4;i++)
+        for(int i = 0;i < nbDivinities;i++)
         {
             if(pref_percentDivinitePetrif[i] == 0)
             t++;

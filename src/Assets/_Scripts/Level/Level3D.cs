@@ -161,7 +161,7 @@ public class Level3D : Level {
 		Level.colors[2] = new Color32(49,159,229,255);
 		Level.colors[3] = new Color32(243,100,49,255);
 
-		for (int i = 0; i < 4; i++) { // 4 boutons de couleurs
+		for (int i = 0; i < maxColor; i++) { // 4 boutons de couleurs
 			buttons.transform.GetChild(i*2+1).name = "button " + i;
 			int localI = i;
 			// button génère changeColor mais le joueur doit cliquer le monstre sur lequel il met la couleur
@@ -362,7 +362,7 @@ public class Level3D : Level {
 				roots[x, y] = background;
 
         //------ Incrustation FG (target / switch / TP) ------//
-        if ((int)level[x, y].fg != 0) { //if different than empty
+        if (level[x, y].fg != FG.vide) { //if different than empty
 					GameObject fg = null;
 					if (level[x, y].fg == FG.target) {
 						fg = Instantiate (targetPerfabs [level [x, y].color], Vector3.zero, Quaternion.identity) as GameObject;                 
@@ -380,7 +380,7 @@ public class Level3D : Level {
 					}
 					if (is2D) {
 						fg.transform.localRotation = Quaternion.Euler (90, 0, 0);
-						fg.GetComponent<SpriteRenderer>().color = (Color)colors[level[x,y].color];
+						fg.GetComponent<SpriteRenderer>().color = colors[level[x,y].color];
 					}
 					tourne (fg.transform, Sens.Top);
 					if (level[x, y].fg == FG.TP) {
@@ -411,7 +411,7 @@ public class Level3D : Level {
 					if (isMonster) {
 						monster.transform.localPosition = new Vector3(0, 0.57f, 0);
 						Material m = monster.GetComponent<MeshRenderer>().material;
-						Color c = (Color)colors[level [x, y].color];
+						Color c = colors[level [x, y].color];
 						monster.GetComponentInChildren<SpriteRenderer>().color = c;
 						m.color = c;
 					} else {
@@ -710,9 +710,9 @@ public class Level3D : Level {
 		//------ Create Lantern ------//
 		int maxSize = 0;
 		if (level.sx >= level.sy) {
-			maxSize = (int)level.sx;
+			maxSize = level.sx;
 		} else {
-			maxSize = (int)level.sy;
+			maxSize = level.sy;
 		}
 		GameObject wall = null;
 		switch (randCol) {
@@ -1058,7 +1058,7 @@ public class Level3D : Level {
 			lbl_star [1].text = numberMove + "/" + levelData.solution.Count;
 			lbl_star [2].text = haveUsedUndo.ToString() + "/0";
 			string currentLevelData = Prefs.Instance.pref_levelsData[(currentChapter - 1) * 10 + currentLevel - 1];
-			if ((currentChapter - 1) * 10 + currentLevel < (Prefs.nbChapters * 10)) { //si c'est pas le dernier level
+			if ((currentChapter - 1) * 10 + currentLevel < Prefs.nbLevels) { //si c'est pas le dernier level
 				lbl_goodJob.text = TextManager.translate ["res_good_job"];
 				goodJob_btns.SetActive (true);
 				lastLevel_holder.SetActive (false);
