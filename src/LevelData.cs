@@ -84,17 +84,17 @@ public class LevelData : ScriptableObject {
 					}
 				}
 			}
-			bool ok = false;
+			bool mismatch = false;
 			for (int i = 0; i<sx; i++) {
 				for (int j = 0; j<sy; j++) {
 					if (!filledFloor[i, j] || filled[i, j] != goal[i, j]) {
-						ok = true;
+						mismatch = true;
 						goto exitloop;
 					}
 				}
 			}
 		exitloop:
-			return !ok;
+			return !mismatch;
 		}
 	}
 
@@ -111,11 +111,11 @@ public class LevelData : ScriptableObject {
 		ndecorate++;
 		Tile3D[] tiles = tiles_li[index_tiles_li];
 		index_tiles_li = (index_tiles_li+1)%tiles_li.Count;
-		bool ok = false;
+		bool mismatch = false;
 		for (int i = 0; i<sx; i++) {
 			for (int j = 0; j<sy; j++) {
 				if (!filledFloor[i, j] || filled[i, j] != goal[i, j]) {
-					ok = true;
+					mismatch = true;
 					goto exitloop;
 				}
 			}
@@ -127,7 +127,7 @@ public class LevelData : ScriptableObject {
 				throw new TimeOutException();
 			}
 		}
-		if (!ok) {
+		if (!mismatch) {
 			return true;
 		}
 		for (int i = i0; i<xs.Count; i++) {
@@ -155,22 +155,22 @@ public class LevelData : ScriptableObject {
 						}
 					}
 				}
-				bool touited = false;
+				bool touched = false;
 				for (int j = 0; j<tile.grid.sx; j++) {
 					for (int k = 0; k<tile.grid.sy; k++) {
 						if (tile.grid[j, k]) {
 							filled[xPrime+j, yPrime+k] = true;
-							touited = true;
+							touched = true;
 						}
 						if (!tile.obstacle) {
 							if (!filledFloor[xPrime+j, yPrime+k]) {
-								touited = true;
+								touched = true;
 							}
 							filledFloor[xPrime+j, yPrime+k] = true;
 						}
 					}
 				}
-				if (!touited) {
+				if (!touched) {
 					continue;
 				}
 				if (decorate(xs, ys, fx, fy, i, sx, sy, filled, filledFloor, goal, tiles_li, index_tiles_li, modeles, positions)) {
@@ -603,7 +603,7 @@ public class LevelData : ScriptableObject {
 		List<int> listY = new List<int>();
 		int randomPathway;
 		int lastPosition;
-		int posX;
+		int steps;
 		int endOfLine;
 		int maxStraight;
 		switch( sel )
@@ -634,10 +634,10 @@ public class LevelData : ScriptableObject {
 		{
 			randomPathway = endOfLine;
 		}
-		posX = 0;
-		while( doneX.Count < numberOfGrounds && posX < randomPathway)
+		steps = 0;
+		while( doneX.Count < numberOfGrounds && steps < randomPathway)
 		{
-			posX = posX + 1;
+			steps = steps + 1;
 			switch( sel )
 			{
 			case 0:

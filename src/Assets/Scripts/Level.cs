@@ -94,8 +94,8 @@ public abstract class Level : MonoBehaviour
 
 	public virtual int colorClicked (int c)
 	{
-		int a = 0, b = 0;
-		return colorClicked (c, ref a, ref b);
+		int nbr_collisions = 0, nbr_tp_used = 0;
+		return colorClicked (c, ref nbr_collisions, ref nbr_tp_used);
 	}
 
 	public int colorClicked (int c, ref int nbr_collisions, ref int nbr_tp_used)

@@ -83,9 +83,9 @@ public class CompagnonMissed : MonoBehaviour
         {
             case ShowResult.Finished:
                 {
-                    int num = ((Prefs.Instance.pref_lastPetID.val) % 4) + 1;
-                    int idcollection = ((Prefs.Instance.pref_lastPetID.val - (num - 1)) / 4) + 1;
-                    string compagnon_name = TextManager.translate.english("compagnon"+ idcollection.ToString("D2")+ "-"+ num.ToString("D2") + "_name");
+                    int petRank = ((Prefs.Instance.pref_lastPetID.val) % 4) + 1;
+                    int idcollection = ((Prefs.Instance.pref_lastPetID.val - (petRank - 1)) / 4) + 1;
+                    string compagnon_name = TextManager.translate.english("compagnon"+ idcollection.ToString("D2")+ "-"+ petRank.ToString("D2") + "_name");
                     CommonAnalytics.TrackUnityAdsReward("CompanionMissed/" + compagnon_name);
                     popupTitle.text = TextManager.translate["dailyReward_desc"].Replace("%1s", CompagnonsManager.Instance.names[Prefs.Instance.pref_lastPetID.val]);
                     popupDesc.text = CompagnonsManager.Instance.desc[Prefs.Instance.pref_lastPetID.val];

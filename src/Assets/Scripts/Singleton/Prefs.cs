@@ -136,11 +136,11 @@ public class Prefs:Cloud.DataBehaviour
 		    pref_levelsData[0] = "T"+pref_levelsData[0].Substring(1,pref_levelsData[0].Length-1);
 	    }
 
-        int levelData = lastNbChapMax() * 10;
+        int firstNewLevel = lastNbChapMax() * 10;
 
-        if(levelData > 0 && pref_chapterComplete.val == lastNbChapMax() && pref_levelsData[levelData].Substring(0,1) == "F")
+        if(firstNewLevel > 0 && pref_chapterComplete.val == lastNbChapMax() && pref_levelsData[firstNewLevel].Substring(0,1) == "F")
         {
-            pref_levelsData[levelData] = "T"+pref_levelsData[levelData].Substring(1,pref_levelsData[levelData].Length-1);
+            pref_levelsData[firstNewLevel] = "T"+pref_levelsData[firstNewLevel].Substring(1,pref_levelsData[firstNewLevel].Length-1);
         }
 
         checkAllDivinitiesReleased(0,0);
@@ -170,13 +170,13 @@ public class Prefs:Cloud.DataBehaviour
 
     void checkAllDivinitiesReleased(int index , int value)
     {
-        int t = 0;
+        int released = 0;
         for(int i = 0;i < nbDivinities;i++)
         {
             if(pref_percentDivinitePetrif[i] == 0)
-            t++;
+            released++;
         }
-        pref_unlockDivinity.val = t;
+        pref_unlockDivinity.val = released;
     }
 
     void checkAllLevelsWith3Stars(int index , string value)
@@ -479,22 +479,22 @@ public class Prefs:Cloud.DataBehaviour
             string levelString = System.Text.Encoding.UTF8.GetString(data, start, levelNbChar);
 
             char[] serverLevel = levelString.ToCharArray();
-            int serverDeathGame = 0;
+            int serverLevelProgress = 0;
             foreach(char tuto in serverLevel)
             {
                 if(tuto.ToString() == "T")
-                    serverDeathGame ++;
+                    serverLevelProgress ++;
             }
 
             char[] localLevel = pref_levelsData[i].ToCharArray();
-            int localDeathGame = 0;
+            int localLevelProgress = 0;
             foreach(char tuto in localLevel)
             {
                 if(tuto.ToString() == "T")
-                    localDeathGame ++;
+                    localLevelProgress ++;
             }
 
-            if(serverDeathGame > localDeathGame)
+            if(serverLevelProgress > localLevelProgress)
                 pref_levelsData[i] = levelString;
             
             start+=levelNbChar;

@@ -1021,8 +1021,8 @@ public class Level3D : Level {
 			foreach (Image img in stars) {
 				img.gameObject.SetActive (false);
 			}
-			foreach (Text img in lbl_star) {
-				img.transform.parent.gameObject.SetActive (false);
+			foreach (Text lbl in lbl_star) {
+				lbl.transform.parent.gameObject.SetActive (false);
 			}
 			Prefs.Instance.pref_tutosData [currentLevel] = "TT";
 			switch (currentLevel) {
@@ -1051,8 +1051,8 @@ public class Level3D : Level {
 			foreach (Image img in stars) {
 				img.gameObject.SetActive (true);
 			}
-			foreach (Text img in lbl_star) {
-				img.transform.parent.gameObject.SetActive (true);
+			foreach (Text lbl in lbl_star) {
+				lbl.transform.parent.gameObject.SetActive (true);
 			}
 			lbl_star [0].text = ((int)gameTimer).ToString("D2") + "/60";
 			lbl_star [1].text = numberMove + "/" + levelData.solution.Count;
@@ -1198,8 +1198,8 @@ public class Level3D : Level {
 	}
 			
 	public void BtnPause() {
-		bool t = pause.activeSelf;
-		if (!t) {
+		bool isPaused = pause.activeSelf;
+		if (!isPaused) {
 			if (!canMove) { return; }
 			CommonAnalytics.TrackPause( levelInfo );
 			currentPopup = pause;
@@ -1212,7 +1212,7 @@ public class Level3D : Level {
 				inGame.SetActive(true);
 			}
 		}
-		pause.SetActive(!t);
+		pause.SetActive(!isPaused);
 	}
 
 	public void BtnHint() {
