@@ -8,7 +8,6 @@ public class Monster
 	public Sens sens;
 	int x_,y_;
 	public int color;
-	static Action<int> mt;
 
 
 	public Monster(Level lvl , int x , int y ){

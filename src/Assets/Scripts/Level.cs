@@ -254,8 +254,6 @@ public abstract class Level : MonoBehaviour
 		public Monster monster;
 	}
 
-	static Comparison<MonsterStates> mr;
-
 	public List<MonsterStates> getState ()
 	{
 		List<Level.MonsterStates> list = new List<Level.MonsterStates> ();

@@ -55,8 +55,6 @@ public abstract class Tween : MonoBehaviour
         get { return _isForward || _isReverse; }
     }
 
-    static Action mv;
-
     void Awake()
     {
         InitG();
