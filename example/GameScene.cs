@@ -296,8 +296,8 @@ public static class GameScene
         cm.DivinitesShadow = Sprites("divinity shadow", 4);
         cm.DivinitesBanner = Sprites("divinity banner", 4);
         cm.DivinitesPortrait = Sprites("divinity portrait", 4);
-        cm.DiviniteColor = new Color[] { (Color)new Color32(139, 211, 62, 255), (Color)new Color32(243, 100, 49, 255),
-            (Color)new Color32(204, 109, 246, 255), (Color)new Color32(49, 159, 229, 255) };
+        cm.DiviniteColor = new Color[] { new Color32(139, 211, 62, 255), new Color32(243, 100, 49, 255),
+            new Color32(204, 109, 246, 255), new Color32(49, 159, 229, 255) };
         cm.diviniteNames = new List<string> { "Sylva", "Ignis", "Umbra", "Aqua" };
         cm.diviniteDesc = new List<string>();
         cm.grey = new Material(Shader.Find("Custom/HSVShader"));

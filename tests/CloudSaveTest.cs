@@ -40,10 +40,10 @@ public class CloudSaveTest
         q.pref_tutosData[1] = "TF";
         q.pref_tutosData[2] = "TT";
         q.pref_levelsData[1] = "TTFF";
-        int cloud = 0;
-        q.register_onchange(() => cloud++);
+        int changes = 0;
+        q.register_onchange(() => changes++);
         q.sync(data, 3, size, null);
-        Assert.Equal(5, cloud); // the newer version, tutorials 1 and 6, levels 0 and the last
+        Assert.Equal(5, changes); // the newer version, tutorials 1 and 6, levels 0 and the last
 
         bool pets = localPets < 5, divinities = localDivinities < 2;
         Assert.Equal(Math.Max(localPets, 5), q.pref_petsVersion.val);

@@ -185,7 +185,7 @@ public class DivinitiesTest
         Launch(prefs: () =>
         {
             PlayerPrefs.SetInt("pref_nbPlayed", 2);
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= Prefs.nbTutos; i++)
                 PlayerPrefs.SetString("pref_tutosData" + i, "TT");
         });
         Play.Click("Play");
@@ -244,7 +244,7 @@ public class DivinitiesTest
     [Fact]
     public void DailyRewardGivesAPetOfTheDay()
     {
-        Launch(2, 1, prefs: () => { for (int i = 0; i < 16; i++) PlayerPrefs.SetInt("pref_compagnonUnlocked" + i, 1); });
+        Launch(2, 1, prefs: () => { for (int i = 0; i < Prefs.nbPets; i++) PlayerPrefs.SetInt("pref_compagnonUnlocked" + i, 1); });
         Assert.Equal(2, P.pref_dailyRewardDay.val);
         int pet = Assert.Single(NewPets(1));
         Assert.Equal(1, P.pref_numCompagnon[pet]);
@@ -337,7 +337,7 @@ public class DivinitiesTest
         {
             PlayerPrefs.SetInt("pref_lastPetID", 5);
             PlayerPrefs.SetInt("pref_firstPetsRoom", 0);
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < Prefs.nbPets; i++)
                 PlayerPrefs.SetInt("pref_compagnonUnlocked" + i, i == 5 ? 0 : 1);
             if (result >= 0)
                 VideoReward.MakeReady((ShowResult)result);

@@ -11,7 +11,7 @@ public class LevelSelectorTest
         Host.Reset();
         PlayerPrefs.SetInt("pref_firstAnimPlayed", 1);
         PlayerPrefs.SetInt("pref_nbPlayed", nbPlayed);
-        for (int i = 1; i <= 6; i++)
+        for (int i = 1; i <= Prefs.nbTutos; i++)
             PlayerPrefs.SetString("pref_tutosData" + i, i <= tutos ? "TT" : i == tutos + 1 ? "TF" : "FF");
         for (int i = 0; i < levels; i++)
             PlayerPrefs.SetString("pref_levelsData" + i, i == 0 ? "TTFT" : "TFFF");

@@ -198,7 +198,7 @@ public class LevelToolsTest
         Assert.Equal(d.uniq, same.uniq);
     }
 
-    static T Tw<T>(Vector3 from, Vector3 to, Tween.Effect effect) where T : Tween
+    static T NewTween<T>(Vector3 from, Vector3 to, Tween.Effect effect) where T : Tween
     {
         T t = Go(typeof(T).Name).AddComponent<T>();
         t.from = from;
@@ -216,9 +216,9 @@ public class LevelToolsTest
         UITweenRotation r = null;
         Host.LoadScene(() =>
         {
-            t = Tw<UITweenScale>(Vector3.one, 3f * Vector3.one, Tween.Effect.None);
-            r = Tw<UITweenRotation>(Vector3.zero, new Vector3(0f, 0f, 90f), Tween.Effect.Loop);
-            s = Tw<UITweenScale>(Vector3.one, 2f * Vector3.one, Tween.Effect.Pong);
+            t = NewTween<UITweenScale>(Vector3.one, 3f * Vector3.one, Tween.Effect.None);
+            r = NewTween<UITweenRotation>(Vector3.zero, new Vector3(0f, 0f, 90f), Tween.Effect.Loop);
+            s = NewTween<UITweenScale>(Vector3.one, 2f * Vector3.one, Tween.Effect.Pong);
         });
         t.delay = 0.5f;
         t.curve = AnimationCurve.Linear(0f, 0f, 0.5f, 1f); // all the way by half the time
@@ -297,7 +297,7 @@ public class LevelToolsTest
     {
         Host.Reset();
         PlayerPrefs.SetInt("pref_firstAnimPlayed", 1);
-        for (int i = 1; i <= 6; i++) PlayerPrefs.SetString("pref_tutosData" + i, "TT");
+        for (int i = 1; i <= Prefs.nbTutos; i++) PlayerPrefs.SetString("pref_tutosData" + i, "TT");
         PlayerPrefs.SetString("pref_levelsData9", "TFFF");
         GameScene.Load();
         Host.Run(3f);

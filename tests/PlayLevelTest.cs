@@ -17,7 +17,7 @@ public class PlayLevelTest
     {
         Host.Reset();
         PlayerPrefs.SetInt("pref_firstAnimPlayed", 1);
-        for (int i = 1; i <= 6; i++)
+        for (int i = 1; i <= Prefs.nbTutos; i++)
             PlayerPrefs.SetString("pref_tutosData" + i, "TT");
         saved?.Invoke();
         GameScene.Load();

@@ -11,7 +11,7 @@ public class SettingsServicesTest
     static void Launch(params object[] prefs)
     {
         Host.Reset();
-        for (int i = 1; i <= 6; i++)
+        for (int i = 1; i <= Prefs.nbTutos; i++)
             PlayerPrefs.SetString("pref_tutosData" + i, "TT");
         PlayerPrefs.SetInt("pref_firstAnimPlayed", 1);
         PlayerPrefs.SetInt("pref_nbLaunched", 1);
@@ -251,9 +251,9 @@ public class SettingsServicesTest
     [Fact]
     public void EndScreenRates()
     {
-        object[] prefs = new object[442];
-        for (int i = 0; i < 220; i++) { prefs[2 * i] = "pref_levelsData" + i; prefs[2 * i + 1] = "TFFF"; }
-        prefs[440] = "pref_nbPlayed"; prefs[441] = 1;
+        object[] prefs = new object[2 * Prefs.nbLevels + 2];
+        for (int i = 0; i < Prefs.nbLevels; i++) { prefs[2 * i] = "pref_levelsData" + i; prefs[2 * i + 1] = "TFFF"; }
+        prefs[2 * Prefs.nbLevels] = "pref_nbPlayed"; prefs[2 * Prefs.nbLevels + 1] = 1;
         Launch(prefs);
         Play.Click("Play");
         Play.Click("Level 10", 3f);
@@ -262,7 +262,7 @@ public class SettingsServicesTest
         Assert.True(Shown(l.lastLevel_holder) && !Shown(l.goodJob_btns));
         Assert.Equal("Congratulations!", l.lbl_goodJob.text);
         Assert.Contains("finished every level", l.lbl_lastLevel.text);
-        Assert.Equal(22, GameScene.Prefs.pref_chapterComplete.val);
+        Assert.Equal(Prefs.nbChapters, GameScene.Prefs.pref_chapterComplete.val);
         Play.Click("Rate");
         Assert.True(Logged("PluginScript.rate: the store page would open"));
     }
